@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class GenericPassive : AI_Controller
+{
+    /// <summary>
+    /// This type performs no state changes; its creatures stay in whatever AIMind state they start
+    /// in.
+    /// </summary>
+    public override void doAI()
+    {
+    }
+}
