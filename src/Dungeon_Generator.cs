@@ -734,9 +734,9 @@ public class Dungeon_Generator : MonoBehaviour
 
 	bool NextToEachOther(Entrance e1, Entrance e2)
 	{
-		// True when either coordinate differs by one, so it also holds for tiles that are far
-		// apart along the other axis.
-		if (e1.x + 1 == e2.x || e1.x - 1 == e2.x || e1.y + 1 == e2.y || e1.y - 1 == e2.y)
+		// True only for tiles one step apart: neighbouring columns of one row, or neighbouring rows
+		// of one column.
+		if ((e1.y == e2.y && (e1.x + 1 == e2.x || e1.x - 1 == e2.x)) || (e1.x == e2.x && (e1.y + 1 == e2.y || e1.y - 1 == e2.y)))
 			return true;
 		return false;
 	}
