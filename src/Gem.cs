@@ -7,7 +7,7 @@ public class Gem : Item
     public List<gemBuff> gemBuffList = new List<gemBuff>();
     public List<Rune> runeList = new List<Rune>();
 
-    public void Start() {
+    public void Awake() {
         // Static and shared by all gems. It is fetched once from the object tagged DataManager.
         if(!modManager) modManager = GameObject.FindGameObjectWithTag("DataManager").GetComponent<gemModifierManager>();
     }
