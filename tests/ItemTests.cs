@@ -37,6 +37,19 @@ public class ItemTests : SceneTest
 
     static void Turned(GameObject hinge, float x) => Assert.InRange(Quaternion.Angle(hinge.transform.rotation, Quaternion.Euler(x, 0, 0)), 0f, 0.5f);
 
+    /// <summary>Selects the chest: the sound plays, and the hinge is at -45 degrees halfway through the swing and at endX after it.</summary>
+    static void Swing(XRInteractionManager manager, XRDirectInteractor hand, lootChest chest, AudioClip sound, float seconds, float endX)
+    {
+        manager.SelectEnter(hand, chest);
+        Assert.Same(sound, chest.asrc.clip);
+        Assert.True(chest.asrc.isPlaying);
+        Host.Play(seconds / 2);
+        Turned(chest.Hinge, -45);
+        Host.Play(seconds / 2);
+        Host.Frame();
+        Turned(chest.Hinge, endX);
+    }
+
     [Fact]
     public void ChestHighlightsOnHoverOpensOnSelectAndSpawnsNamedGemsOnlyOnce()
     {
@@ -75,14 +88,7 @@ public class ItemTests : SceneTest
         manager.HoverExit(hand, chest);
         Assert.Equal(grey, chest.highlightRenderer.material.color);
 
-        manager.SelectEnter(hand, chest);
-        Assert.Same(chest.openingSound, chest.asrc.clip);
-        Assert.True(chest.asrc.isPlaying);
-        Host.Play(1.5f);
-        Turned(chest.Hinge, -45);
-        Host.Play(1.5f);
-        Host.Frame();
-        Turned(chest.Hinge, -90);
+        Swing(manager, hand, chest, chest.openingSound, 3, -90);
         foreach (Transform spot in chest.spawnLocations)
         {
             Gem found = Physics.OverlapSphere(spot.position, 0.01f).Single().GetComponent<Gem>();
@@ -92,18 +98,8 @@ public class ItemTests : SceneTest
         Assert.Null(Object.FindObjectOfType<Weapon>());
         Assert.DoesNotContain(log, l => l.text.Contains("WARN"));
 
-        manager.SelectEnter(hand, chest);
-        Assert.Same(chest.closingSound, chest.asrc.clip);
-        Assert.True(chest.asrc.isPlaying);
-        Host.Play(0.75f);
-        Turned(chest.Hinge, -45);
-        Host.Play(0.75f);
-        Host.Frame();
-        Turned(chest.Hinge, 0);
-
-        manager.SelectEnter(hand, chest);
-        Host.Play(3.1f);
-        Turned(chest.Hinge, -90);
+        Swing(manager, hand, chest, chest.closingSound, 1.5f, 0);
+        Swing(manager, hand, chest, chest.openingSound, 3, -90);
         Assert.Equal(3, Physics.OverlapSphere(chestObject.transform.position, 3f).Length);
     }
 
