@@ -216,8 +216,6 @@ public class Weapon : Item
     }
 
 
-    private bool nextAttackDelayed = false;
-
     /// <summary>
     /// Returns 0 until the interval timer fires. A hit resets the timer.
     /// </summary>
@@ -256,7 +254,7 @@ public class Weapon : Item
     
     public void delayNextAttack()
     {
-        nextAttackDelayed = true;
+        damageIntervalTimer.isDelayed = true;
     }
     public sDamage GetSDamage() {
         Debug.Log("A");

@@ -64,10 +64,10 @@ public class hitbox : MonoBehaviour
                 if (otherWeapon != null && (otherWeapon.getSpeed() >= 3.0f || otherWeapon.overrideSpeedRequirement) )
                 {
 
+                    sDamage rawDam = otherWeapon.GetSDamage();       //this is where we read the ammount of damage
                     float finalMultiplier = 1.0f;
 
-                    // The multiplier is chosen by material instance name, but finalMultiplier is
-                    // never applied to rawDam below.
+                    // The multiplier is chosen by material instance name and applied to rawDam below.
                     switch (this.gameObject.GetComponent<Renderer>().material.name)
                     {
 
@@ -97,7 +97,8 @@ public class hitbox : MonoBehaviour
                         case ("Shield (Instance)"):
                             if (debugThisHitbox)
                                 Debug.Log("HIT A SHIELD!");
-                            // A shield hit also delays the attacker's next swing.
+                            // A shield hit also delays the attacker's next swing: rawDam is read
+                            // above, so the delay falls on the swing after this one.
                             otherWeapon.delayNextAttack();
                             finalMultiplier = 0.5f;
                             break;
@@ -109,7 +110,7 @@ public class hitbox : MonoBehaviour
 
                     if (debugThisHitbox)
                         Debug.Log("(S) HITBOX:  Multiplier is "+ finalMultiplier + ":" + this.gameObject.GetComponent<Renderer>().material.name);
-                    sDamage rawDam = otherWeapon.GetSDamage();       //this is where we read the ammount of damage
+                    rawDam.damage = (int)(rawDam.damage * finalMultiplier);
 
                     if (debugThisHitbox)
                         Debug.Log(rawDam.ToString());
