@@ -177,8 +177,22 @@ public class Weapon : Item
     void Start()
     {
         rb = gameObject.GetComponent<Rigidbody>();
+        if (loadFromData)
+        {
+            WeaponData stats = weaponsLibrary.GetWeapon(data.name);
+            // An unknown name gives the default, whose baseData is null: the weapon keeps its own stats.
+            if (stats.baseData != null)
+            {
+                keyStat = stats.keyStat;
+                minDamage = stats.minDamage;
+                maxDamage = stats.maxDamage;
+                damageDelay = stats.damageDelay;
+                crit15Chace = stats.crit15Chace;
+                vsArmorBonuses = stats.vsArmorBonuses;
+                damageProfile = stats.damageProfile;
+            }
+        }
         damageIntervalTimer.timerLength = damageDelay;
-        if (loadFromData) damageIntervalTimer.timerLength = damageDelay;
     }
 
     // Update is called once per frame
