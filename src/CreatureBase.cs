@@ -37,6 +37,7 @@ public class CreatureBase : damagableGameObject
     void Start()
     {
         skills = new skillSet();
+        attributes = new attributeLevels();
         agent.speed = maxMoveSpeed;
         TickLastUpdated = Time.time;
     }

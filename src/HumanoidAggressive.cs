@@ -195,12 +195,10 @@ public class HumanoidAggressive : AI_Controller
                 }
                 break;
             case AIState.seekCover:
-                // The log text below reports Engage to Seek, but this transition actually goes
-                // from seekCover to hide.
                 if (inCover)
                 {
                     if (DebugAggressiveAI)
-                        Debug.Log("Health Status: " + healthStatus.ToString() + "\nIn combat: " + inCombat().ToString() + "\n166: Engage Targets ==> Seek Targets");
+                        Debug.Log("Health Status: " + healthStatus.ToString() + "\nIn combat: " + inCombat().ToString() + "\n166: Seek Cover ==> Hide");
                     AIMind = AIState.hide;
                 }
                 else if (isThreatened() && (healthStatus == Injured.critical || healthStatus == Injured.hurt))

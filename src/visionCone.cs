@@ -10,13 +10,14 @@ public class visionCone : MonoBehaviour
 
 
 
-    /// <summary>
-    /// Always returns an empty list, so callers currently see nothing.
-    /// </summary>
     public List<GameObject> gameObjectsInVisionCone()
     {
         List<GameObject> gosInCone = new List<GameObject>();
-
+        foreach (Collider col in Physics.OverlapSphere(transform.position, distance))
+        {
+            if (Vector3.Angle(transform.forward, col.transform.position - transform.position) <= angle / 2)
+                gosInCone.Add(col.gameObject);
+        }
         return gosInCone;
     }
 
@@ -24,9 +25,7 @@ public class visionCone : MonoBehaviour
     {
         List<GameObject> gos = this.gameObjectsInVisionCone();
 
-        // Calling Remove while foreach walks the same list throws InvalidOperationException once
-        // the list is non-empty.
-        foreach (GameObject go in gos) //we need to prune out any gameobjects that don't have a tag that we care about!
+        foreach (GameObject go in gos.ToArray()) //we need to prune out any gameobjects that don't have a tag that we care about!
         {
             if (!tags.Contains(go.tag))
             {
