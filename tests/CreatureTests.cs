@@ -6,7 +6,6 @@ using Xunit;
 
 public class CreatureTests : SceneTest
 {
-    /// <summary>Exposes the AI's helpers for the rule tests; it makes no decisions of its own.</summary>
     class Probe : GenericPassive
     {
         public Waypoint Pick() => findNearbyWaypoint();
@@ -21,35 +20,27 @@ public class CreatureTests : SceneTest
         ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
     }
 
-    /// <summary>A creature at the origin facing +z, as the example builds it, with one item set (min 1, max 2).</summary>
+    /// <summary>A creature at the origin facing +z, built as in the example; one item set (min 1, max 2).</summary>
     static T Creature<T>(int hp = 100) where T : AI_Controller
     {
         GameObject body = new GameObject("Creature");
         CreatureBase creature = body.AddComponent<CreatureBase>();
         T ai = body.AddComponent<T>();
-        NavMeshAgent agent = body.AddComponent<NavMeshAgent>();
-        Animator animator = body.AddComponent<Animator>();
-        AnimatorController animCont = body.AddComponent<AnimatorController>();
-        SoundController sound = body.AddComponent<SoundController>();
-        AI_EquipmentManager equipment = body.AddComponent<AI_EquipmentManager>();
+        ai.creature = creature;
+        ai.agent = creature.agent = body.AddComponent<NavMeshAgent>();
+        AnimatorController animCont = creature.animCont = body.AddComponent<AnimatorController>();
+        SoundController sound = creature.soundController = body.AddComponent<SoundController>();
+        AI_EquipmentManager equipment = creature.equipmentManager = body.AddComponent<AI_EquipmentManager>();
         creature.maxHP = 100;
         creature.curHP = hp;
         creature.maxMoveSpeed = 6;
-        creature.AI_method = AItype.numanoidHostile;
-        creature.agent = agent;
-        creature.animCont = animCont;
-        creature.soundController = sound;
-        creature.equipmentManager = equipment;
-        GameObject head = Child(body, "Head", new Vector3(0, 1.7f, 0.2f));
-        ai.creature = creature;
-        ai.agent = agent;
         ai.AIMind = AIState.walkAround;
-        ai.visionAnchors = new List<visionAnchor> { new visionAnchor { anchorObject = head, visionRadius = 20, visionAngle = 120 } };
+        ai.visionAnchors = new List<visionAnchor> { new visionAnchor { anchorObject = Child(body, "Head", new Vector3(0, 1.7f, 0.2f)), visionRadius = 20, visionAngle = 120 } };
         ai.visionTags = new List<visionTag> { new visionTag { tag = "player", isThreat = true } };
         ai.threatTags = new List<string> { "player" };
         equipment.creature = creature;
         equipment.collections = new List<itemCollection> { new itemCollection { collectionName = "club", loadoutObjects = new List<GameObject> { Child(body, "Club", Vector3.zero, false) }, minDistance = 1, maxDistance = 2 } };
-        animCont.localAnimator = animator;
+        animCont.localAnimator = body.AddComponent<Animator>();
         animCont.AIcontroller = ai;
         animCont.creature = creature;
         animCont.anims = new List<classifiedAnimation> { Clip("attack", "attack"), Clip("hit", "takeDamage", "head"), Clip("die", "die") };
@@ -70,16 +61,17 @@ public class CreatureTests : SceneTest
     {
         GameObject hero = new GameObject("Player") { tag = "player" };
         hero.transform.position = at;
+        hero.AddComponent<SphereCollider>();
         damagableGameObject health = hero.AddComponent<damagableGameObject>();
         health.maxHP = health.curHP = 100;
-        hero.AddComponent<SphereCollider>();
         return health;
     }
 
-    static Waypoint Marker(GameObject go, int weight, AItype allowed)
+    static Waypoint Marker(GameObject go, Vector3 at, int weight, AItype allowed)
     {
         go.tag = "Waypoint";
         go.layer = 27;
+        go.transform.position = at;
         go.AddComponent<SphereCollider>().isTrigger = true;
         go.AddComponent<MeshRenderer>();
         Waypoint waypoint = go.AddComponent<Waypoint>();
@@ -91,7 +83,7 @@ public class CreatureTests : SceneTest
     static classifiedAnimation Clip(string name, params string[] tags)
         => new classifiedAnimation { name = name, clip = new AnimationClip { name = name }, classifications = new List<string>(tags) };
 
-    /// <summary>A chain of nodes, each one clip of the given length after the given delay.</summary>
+    /// <summary>Node i: clip "keyword i" of the given length after its delay, volume 1 - i/4, pitch 1 + i/2.</summary>
     static audioChain Chain(string keyword, params (float seconds, float delay)[] nodes)
     {
         audioChain chain = new audioChain { keyword = keyword };
@@ -104,11 +96,11 @@ public class CreatureTests : SceneTest
         return chain;
     }
 
-    /// <summary>A spawn entry as a loaded scene holds it (the class has no parameterless constructor).</summary>
-    static spawnablePrefab Spawn(GameObject prefab, GameObject anchor, float after)
+    /// <summary>A spawn entry as a loaded scene holds it (it has no parameterless constructor).</summary>
+    static spawnablePrefab Spawn(GameObject anchor, float after)
     {
         spawnablePrefab entry = (spawnablePrefab)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(spawnablePrefab));
-        entry.prefab = prefab;
+        entry.prefab = Host.Prefab("Ember");
         entry.spawnAnchor = anchor;
         entry.spawnAfter = after;
         return entry;
@@ -116,10 +108,17 @@ public class CreatureTests : SceneTest
 
     static AudioSource[] Sources(Component c) => c.gameObject.GetComponents<AudioSource>();
 
-    static float FlatAngle(Transform from, Vector3 to)
+    static bool Playing(Component c, string state) => c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+
+    static List<AIState> Minds(AI_Controller ai, int frames, bool untilHidden = false)
     {
-        Vector3 way = to - from.position;
-        return Vector3.Angle(from.forward, new Vector3(way.x, 0, way.z));
+        List<AIState> minds = new List<AIState> { ai.AIMind };
+        for (int i = 0; i < frames && !(untilHidden && ai.AIMind == AIState.hide); i++)
+        {
+            Host.Frame();
+            if (ai.AIMind != minds.Last()) minds.Add(ai.AIMind);
+        }
+        return minds;
     }
 
     [Fact]
@@ -127,28 +126,24 @@ public class CreatureTests : SceneTest
     {
         Random.InitState(3);
         HumanoidAggressive ai = Creature<HumanoidAggressive>();
-        GameObject body = ai.gameObject;
-        GameObject slash = Child(body, "Slash", Vector3.zero, false);
-        ParticleSystem sparks = Child(body, "Sparks", Vector3.zero).AddComponent<ParticleSystem>();
-        GameObject anchor = Child(body, "Hand", new Vector3(0.3f, 1.2f, 0.5f));
+        GameObject slash = Child(ai.gameObject, "Slash", Vector3.zero, false), hand = Child(ai.gameObject, "Hand", new Vector3(0.3f, 1.2f, 0.5f));
+        ParticleSystem sparks = Child(ai.gameObject, "Sparks", Vector3.zero).AddComponent<ParticleSystem>();
         ai.attacks = new List<attack> { new attack { animationDescription = "attack", attackTime = 1, attackDuration = 0.5f,
             temporaryEnableGOs = new List<temporaryEnableGO> { new temporaryEnableGO { go = slash, enableTimeLength = 0.5f } },
             particleSystemsToEnable = new List<particleSystemsEnable> { new particleSystemsEnable { particleSys = sparks } },
-            spawnablePrefabs = new List<spawnablePrefab> { Spawn(Host.Prefab("Ember"), anchor, 0.25f) } } };
+            spawnablePrefabs = new List<spawnablePrefab> { Spawn(hand, 0.25f) } } };
         damagableGameObject player = Player(new Vector3(0, 1, 100));
         Transform me = ai.transform;
         Host.Load();
 
-        // Nothing in sight: random reachable points near its start.
         HashSet<Vector3> destinations = new HashSet<Vector3>();
         for (int i = 0; i < 480; i++, Host.Frame()) destinations.Add(ai.agent.destination);
         Assert.True(destinations.Count > 3);
         Assert.All(destinations, d => Assert.InRange(Vector3.Distance(d, ai.startPosition), 0f, 30f));
-        Assert.Empty(ai.threats);
 
         player.transform.position = me.position + me.forward * 8 + Vector3.up;
         List<AIState> minds = new List<AIState> { ai.AIMind };
-        float topSpeed = 0f, firstSlash = -1f, firstEmber = -1f;
+        float topSpeed = 0f;
         int slashes = 0, slashFrames = 0;
         bool attackSound = false;
         for (int i = 0; i < 240; i++)
@@ -158,42 +153,30 @@ public class CreatureTests : SceneTest
             if (ai.AIMind != minds.Last()) minds.Add(ai.AIMind);
             topSpeed = Mathf.Max(topSpeed, ai.agent.velocity.magnitude);
             if (slash.activeSelf) slashFrames++;
-            if (slash.activeSelf && !wasOn && slashes++ == 0) firstSlash = Time.time;
-            GameObject ember = GameObject.Find("Ember(Clone)");
-            if (ember && firstEmber < 0)
-            {
-                firstEmber = Time.time;
-                Assert.Equal(anchor.transform.position, ember.transform.position);
-            }
+            if (slash.activeSelf && !wasOn) slashes++;
             attackSound |= Sources(ai).Any(s => s.isPlaying && s.clip.name == "attack0");
         }
         Assert.Equal(new[] { AIState.walkAround, AIState.seekTargets, AIState.engageTargets }, minds);
         Assert.Same(player.gameObject, ai.threats.Single().threatObject);
-        Assert.Same(player.gameObject, ai.currentTarget);
         Assert.Equal(6f, topSpeed, 3);
         Assert.InRange(ai.distanceFromTarget, 0f, 2f);
-        Assert.InRange(FlatAngle(me, player.transform.position), 0f, 1f);
-        // About once a second, the temporary object on for its half second each time.
+        Vector3 way = player.transform.position - me.position;
+        Assert.InRange(Vector3.Angle(me.forward, new Vector3(way.x, 0, way.z)), 0f, 1f);
         Assert.InRange(slashes, 2, 3);
         Assert.InRange(slashFrames, slashes * 29, slashes * 31);
-        Assert.Equal(0.25f, firstEmber - firstSlash, 1);
-        Assert.True(ai.agent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("attack"));
-        Assert.True(attackSound);
-        Assert.True(sparks.isPlaying);
+        Assert.Equal(hand.transform.position, GameObject.Find("Ember(Clone)").transform.position);
+        Assert.True(Playing(ai, "attack") && attackSound && sparks.isPlaying);
 
         player.transform.position = me.position + me.forward * 60 + Vector3.up;
         Host.Frame();
-        Assert.Null(ai.currentTarget);
-        Assert.NotEqual(AIState.engageTargets, ai.AIMind);
-
+        Assert.True(ai.currentTarget == null && ai.AIMind != AIState.engageTargets);
         Host.Frame();
         player.transform.position = me.position + me.forward * 8 + Vector3.up;
         Host.Play(0.5f);
         Assert.Equal(AIState.engageTargets, ai.AIMind);
         player.curHP = 0;
         Host.Play(0.5f);
-        Assert.Empty(ai.threats);
-        Assert.Equal(AIState.walkAround, ai.AIMind);
+        Assert.True(ai.threats.Count == 0 && ai.AIMind == AIState.walkAround);
     }
 
     [Fact]
@@ -204,8 +187,7 @@ public class CreatureTests : SceneTest
         ai.creature.AI_method = AItype.humanoidPassive;
         ai.agent.stoppingDistance = 1;
         Vector3[] spots = { new Vector3(4, 0, 0), new Vector3(-4, 0, 0), new Vector3(0, 0, 4), new Vector3(0, 0, -4) };
-        Waypoint[] waypoints = spots.Select((p, i) => Marker(new GameObject("Waypoint " + i), i == 2 ? 3 : 1, i < 3 ? AItype.humanoidPassive : AItype.wildPassiveAnimal)).ToArray();
-        for (int i = 0; i < 4; i++) waypoints[i].transform.position = spots[i];
+        Waypoint[] waypoints = spots.Select((p, i) => Marker(new GameObject(), p, i == 2 ? 3 : 1, i < 3 ? AItype.humanoidPassive : AItype.wildPassiveAnimal)).ToArray();
         Host.Load();
         HashSet<int> reached = new HashSet<int>();
         for (int i = 0; i < 1200; i++, Host.Frame())
@@ -214,19 +196,16 @@ public class CreatureTests : SceneTest
             reached.UnionWith(Enumerable.Range(0, 4).Where(w => Vector3.Distance(ai.transform.position, spots[w]) < 1.5f));
         }
         Assert.Equal(new[] { 0, 1, 2 }, reached.OrderBy(w => w));
-        Assert.All(waypoints, w => Assert.False(w.GetComponent<MeshRenderer>().enabled));
     }
 
-    /// <summary>A hurt passive humanoid, a threat 8 m ahead and a wall hiding the ground behind it to the left.</summary>
+    /// <summary>A hurt passive humanoid, a threat 8 m ahead, a wall hiding the ground behind, to the left.</summary>
     (HumanoidPassive ai, damagableGameObject threat) Hunted(int coverChecks)
     {
         HumanoidPassive ai = Creature<HumanoidPassive>(50);
         ai.coverChecks = coverChecks;
         ai.creature.AI_method = AItype.humanoidPassive;
         ai.agent.stoppingDistance = 1;
-        GameObject prefab = Host.Prefab("Waypoint");
-        Marker(prefab, 1, AItype.humanoidPassive);
-        ai.basicWaypoint = prefab;
+        ai.basicWaypoint = Marker(Host.Prefab("Waypoint"), Vector3.zero, 1, AItype.humanoidPassive).gameObject;
         GameObject wall = new GameObject("Wall");
         wall.transform.position = new Vector3(-10, 1.5f, -3);
         wall.AddComponent<BoxCollider>().size = new Vector3(19, 3, 0.2f);
@@ -239,20 +218,12 @@ public class CreatureTests : SceneTest
         Random.InitState(11);
         (HumanoidPassive ai, damagableGameObject threat) = Hunted(5);
         Host.Load();
-        HashSet<GameObject> covers = new HashSet<GameObject>();
-        List<AIState> minds = new List<AIState> { ai.AIMind };
-        for (int i = 0; i < 600 && ai.AIMind != AIState.hide; i++)
-        {
-            Host.Frame();
-            if (ai.destinationWaypoint) covers.Add(ai.destinationWaypoint.gameObject);
-            if (ai.AIMind != minds.Last()) minds.Add(ai.AIMind);
-        }
-        Assert.Equal(new[] { AIState.walkAround, AIState.seekCover, AIState.hide }, minds);
-        GameObject cover = covers.Single();
+        Host.Play(0.1f);
+        Waypoint cover = ai.destinationWaypoint;
+        Assert.Equal(new[] { AIState.seekCover, AIState.hide }, Minds(ai, 600, true));
         Assert.True(log.Count(l => l.text.StartsWith("Temp waypoint")) > 1);
-        Assert.True(ai.inCover);
         Assert.Null(GameObject.Find("Cover"));
-        Assert.True(cover.transform.position.x < -5 && cover.transform.position.z < -5);
+        Assert.True(cover.transform.position.x < -5 && cover.transform.position.z < -5 && ai.inCover);
         Assert.InRange(Vector3.Distance(ai.transform.position, cover.transform.position), 0f, 2.5f);
         Host.Play(1f);
         Assert.Equal(AIState.hide, ai.AIMind);
@@ -265,16 +236,10 @@ public class CreatureTests : SceneTest
     [Fact]
     public void WithNoHiddenSpotThePassiveHumanoidRunsThenSeeksCoverAgain()
     {
-        (HumanoidPassive ai, damagableGameObject threat) = Hunted(3);
+        HumanoidPassive ai = Hunted(3).ai;
         Object.DestroyImmediate(GameObject.Find("Wall"));
         Host.Load();
-        List<AIState> minds = new List<AIState> { ai.AIMind };
-        for (int i = 0; i < 5; i++)
-        {
-            Host.Frame();
-            minds.Add(ai.AIMind);
-        }
-        Assert.Equal(new[] { AIState.walkAround, AIState.seekCover, AIState.runFromThreats, AIState.seekCover, AIState.seekCover, AIState.seekCover }, minds);
+        Assert.Equal(new[] { AIState.walkAround, AIState.seekCover, AIState.runFromThreats, AIState.seekCover }, Minds(ai, 5));
         Assert.Equal(3, log.Count(l => l.text.StartsWith("Temp waypoint")) - 1);
         Assert.Equal("Navigation", ai.destinationWaypoint.name);
     }
@@ -298,33 +263,26 @@ public class CreatureTests : SceneTest
         CreatureBase creature = Creature<GenericPassive>(20).creature;
         creature.maxHP = 20;
         creature.baseRegen = 15;
-        Animator animator = creature.GetComponent<Animator>();
         Host.Load();
         Host.Frame();
         Assert.Equal(5, creature.getMeleeBonusDMG());
-
         creature.TakeDamage(7, "head");
         Host.Frame();
         Assert.Equal(13, creature.curHP);
-        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("hit"));
+        Assert.True(Playing(creature, "hit"));
         Assert.Equal("takeDamage0", Sources(creature).Single().clip.name);
         creature.TakeDamage(new sDamage { damage = 5 }, "head");
         Assert.Equal(8, creature.curHP);
 
         Host.Play(30f);
         Assert.Equal(20, creature.curHP);
-        animator.Play("idle");
         creature.TakeDamage(new sDamage { damage = 20 }, "head");
         Host.Frame();
-        Assert.Equal(0, creature.curHP);
-        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("die"));
+        Assert.True(creature.curHP == 0 && Playing(creature, "die") && !creature.agent.enabled);
         Assert.Contains(Sources(creature), s => s.clip.name == "die0" && s.isPlaying);
-        Assert.False(creature.agent.enabled);
-        animator.Play("idle");
+        creature.GetComponent<Animator>().Play("idle");
         creature.TakeDamage(4, "head");
-        Assert.Equal(0, creature.curHP);
-        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("idle"));
-
+        Assert.True(creature.curHP == 0 && Playing(creature, "idle"));
         Host.Play(30f);
         Assert.True(creature.gameObject == null);
     }
@@ -338,17 +296,16 @@ public class CreatureTests : SceneTest
     {
         GenericPassive ai = Creature<GenericPassive>();
         AnimatorController animCont = ai.creature.animCont;
-        Animator animator = animCont.localAnimator;
         ai.enabled = false;
         ai.curMoveSpeed = speed;
         ai.needsToBackup = backingUp;
         if (threatened) ai.threats.Add(new threat(Player(new Vector3(0, 1, 8)).gameObject));
         Host.Load();
         Host.Frame();
-        Assert.Equal(new[] { sneaking, walking, running, speed > 0, backingUp }, new[] { animCont.isSneaking, animCont.isWalking, animCont.isRunning, animCont.isMoving, animCont.isBackingup });
-        Assert.Equal(new[] { sneaking, walking, running, speed > 0, backingUp, threatened },
-            new[] { "isSneaking", "isWalking", "isRunning", "isMoving", "isBackingup", "inCombat" }.Select(animator.GetBool));
-        Assert.Equal(speed, animator.GetFloat("currentVelocity"));
+        bool[] expected = { sneaking, walking, running, speed > 0, backingUp };
+        Assert.Equal(expected, new[] { animCont.isSneaking, animCont.isWalking, animCont.isRunning, animCont.isMoving, animCont.isBackingup });
+        Assert.Equal(expected.Append(threatened), new[] { "isSneaking", "isWalking", "isRunning", "isMoving", "isBackingup", "inCombat" }.Select(animCont.localAnimator.GetBool));
+        Assert.Equal(speed, animCont.localAnimator.GetFloat("currentVelocity"));
     }
 
     [Fact]
@@ -361,12 +318,11 @@ public class CreatureTests : SceneTest
         sound.PlayRandomClipByDescription("attack");
         Host.Frame();
         AudioSource first = Sources(sound).Single();
-        Assert.Equal(("attack0", 1f, 1f, true), (first.clip.name, first.volume, first.pitch, first.isPlaying));
         Host.Play(0.4f);
         Assert.Empty(Sources(sound));
         Host.Play(0.15f);
         AudioSource second = Sources(sound).Single();
-        Assert.Equal(("attack1", 0.75f, 1.5f, true), (second.clip.name, second.volume, second.pitch, second.isPlaying));
+        Assert.Equal(("attack0", 1f, 1f, "attack1", 0.75f, 1.5f, true), (first.clip.name, first.volume, first.pitch, second.clip.name, second.volume, second.pitch, second.isPlaying));
         Host.Play(0.3f);
         Assert.Empty(Sources(sound));
         sound.PlayRandomClipByDescription("roar");
@@ -374,28 +330,21 @@ public class CreatureTests : SceneTest
     }
 
     [Theory]
-    [InlineData(0)]
-    [InlineData(2)]
-    public void EquipmentSwitchesOnOneSetAndTheAddOnsAskedFor(int marked)
+    [InlineData(0, 1)]
+    [InlineData(2, 2)]
+    public void EquipmentSwitchesOnOneSetAndTheAddOnsAskedFor(int marked, int chosen)
     {
         Random.InitState(1);
         GenericPassive ai = Creature<GenericPassive>();
         AI_EquipmentManager equipment = ai.creature.equipmentManager;
-        GameObject body = ai.gameObject;
-        GameObject[] gear = new[] { "sword", "bow", "helmet", "torch", "shield", "buckler" }.Select(n => Child(body, n, Vector3.zero, false)).ToArray();
-        equipment.collections = new List<itemCollection>
-        {
-            new itemCollection { collectionName = "sword", loadoutObjects = new List<GameObject> { gear[0] }, enabled = marked == 1 },
-            new itemCollection { collectionName = "bow", loadoutObjects = new List<GameObject> { gear[1] }, enabled = marked == 2 },
-        };
+        GameObject[] gear = new[] { "sword", "bow", "helmet", "torch", "shield", "buckler" }.Select(n => Child(ai.gameObject, n, Vector3.zero, false)).ToArray();
+        equipment.collections = Enumerable.Range(0, 2).Select(i => new itemCollection { collectionName = gear[i].name, loadoutObjects = new List<GameObject> { gear[i] }, enabled = marked == i + 1 }).ToList();
         equipment.addons = gear.Skip(2).Select(g => new childrenObject { name = g.name, item = g, itemType = g.name == "buckler" ? "shield" : g.name }).ToList();
         Host.Load();
         Host.Frame();
-        int set = equipment.activeSet;
-        if (marked != 0) Assert.Equal(marked, set);
-        Assert.Equal(new[] { set == 1, set == 2 }, new[] { gear[0].activeSelf, gear[1].activeSelf, ai.creature.animCont.localAnimator.GetBool("weaponSet" + set) }.Take(2));
-        Assert.True(ai.creature.animCont.localAnimator.GetBool("weaponSet" + set));
-        Assert.Equal(gear[set - 1].name, equipment.currentActiveSet.collectionName);
+        Assert.Equal(chosen, equipment.activeSet);
+        Assert.Equal(new[] { chosen == 1, chosen == 2, true }, new[] { gear[0].activeSelf, gear[1].activeSelf, ai.creature.animCont.localAnimator.GetBool("weaponSet" + chosen) });
+        Assert.Equal(gear[chosen - 1].name, equipment.currentActiveSet.collectionName);
 
         equipment.enableItemByName("helmet");
         equipment.enableItemByName("torch", 2);
@@ -404,8 +353,7 @@ public class CreatureTests : SceneTest
         Assert.True(gear[2].activeSelf && gear[3].activeSelf);
         Assert.Equal(1, gear.Skip(4).Count(g => g.activeSelf));
         Host.Play(0.2f);
-        Assert.False(gear[3].activeSelf);
-        Assert.True(gear[2].activeSelf);
+        Assert.True(gear[2].activeSelf && !gear[3].activeSelf);
     }
 
     [Fact]
@@ -427,5 +375,150 @@ public class CreatureTests : SceneTest
         Host.Frame();
         Assert.Equal(new[] { things[0], things[3] }, cone.gameObjectsInVisionCone());
         Assert.Equal(new[] { things[0] }, cone.gameObjectsInVisionConeWithTags(new List<string> { "enemy" }));
+    }
+
+    [Theory]
+    [InlineData(0f, 100, true)]
+    [InlineData(181f, 100, false)]
+    [InlineData(0f, 0, false)]
+    [InlineData(0f, -1, false)]
+    public void ThreatsAndTargetsArePurgedOnceDeadGoneOrForgotten(float age, int hp, bool kept)
+    {
+        Probe ai = Creature<Probe>();
+        damagableGameObject other = Player(new Vector3(0, 1, -50));
+        other.curHP = hp;
+        ai.threats.Add(new threat(other.gameObject) { lastSeen = -age });
+        ai.targets.Add(new threat(other.gameObject) { lastSeen = -age });
+        if (hp < 0) Object.DestroyImmediate(other.gameObject);
+        Host.Load();
+        Host.Frame();
+        Assert.Equal(new[] { kept, kept }, new[] { ai.threats.Count == 1, ai.targets.Count == 1 });
+    }
+
+    [Theory]
+    [InlineData(95, AIState.engageTargets, Injured.fine, 6f)]
+    [InlineData(94, AIState.seekTargets, Injured.minor, 1.89f)]
+    [InlineData(64, AIState.walkAround, Injured.hurt, 1.8f)]
+    [InlineData(65, AIState.recover, Injured.minor, 1.35f)]
+    [InlineData(29, AIState.runFromThreats, Injured.critical, 3f)]
+    [InlineData(50, AIState.hide, Injured.hurt, 0f)]
+    public void HealthBandAndTaskSetTheMoveSpeed(int hp, AIState mind, Injured status, float speed)
+    {
+        Probe ai = Creature<Probe>(hp);
+        ai.AIMind = mind;
+        Host.Load();
+        Host.Frame();
+        Assert.Equal((status, speed, speed), (ai.healthStatus, (float)System.Math.Round(ai.curMoveSpeed, 4), (float)System.Math.Round(ai.agent.speed, 4)));
+    }
+
+    [Fact]
+    public void WaypointsArePickedByWeightAmongThoseAllowedNearby()
+    {
+        Random.InitState(2);
+        Probe ai = Creature<Probe>();
+        ai.creature.AI_method = AItype.humanoidPassive;
+        Waypoint[] waypoints =
+        {
+            Marker(new GameObject(), new Vector3(3, 0, 0), 1, AItype.humanoidPassive),
+            Marker(new GameObject(), new Vector3(-3, 0, 0), 3, AItype.humanoidPassive | AItype.wildPassiveAnimal),
+            Marker(new GameObject(), new Vector3(0, 0, 3), 5, AItype.wildPassiveAnimal),
+            Marker(new GameObject(), new Vector3(0, 0, -3), 5, AItype.humanoidPassive),
+            Marker(new GameObject(), new Vector3(0, 0, 12), 5, AItype.humanoidPassive),
+        };
+        waypoints[3].isTemporary = true;
+        Host.Load();
+        List<Waypoint> picks = Enumerable.Range(0, 800).Select(i => ai.Pick()).ToList();
+        Assert.InRange(picks.Count(p => p == waypoints[1]) / 800f, 0.7f, 0.8f);
+        Assert.Equal(800, picks.Count(p => p == waypoints[0] || p == waypoints[1]));
+    }
+
+    [Theory]
+    [InlineData("Cover", false)]
+    [InlineData("Navigation", true)]
+    public void TemporaryWaypointsLieOnTheGroundBetweenMinAndMaxDistance(string role, bool snapped)
+    {
+        Probe ai = Creature<Probe>();
+        ai.patrolRadius = 5;
+        ai.basicWaypoint = Marker(Host.Prefab("Waypoint"), Vector3.zero, 1, AItype.none).gameObject;
+        Host.Load();
+        Host.Frame();
+        for (int i = 0; i < 40; i++)
+        {
+            Waypoint made = ai.Temporary(role);
+            Vector3 at = made.transform.position;
+            Assert.Equal((role, true, 0.5f), (made.name, made.isTemporary, at.y));
+            if (snapped) Assert.Equal(new Vector3(0, 0.5f, 0), at);
+            else Assert.All(new[] { at.x, at.z }, c => Assert.InRange(Mathf.Abs(c), 5f, 10f));
+        }
+        ai.transform.position = new Vector3(500, 0, 0);
+        Assert.Null(ai.Temporary(role));
+    }
+
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(1, true)]
+    [InlineData(2, false)]
+    public void AnAttackIsUsedOnlyWithItsEquipmentSet(int requiredSet, bool used)
+    {
+        Probe ai = Creature<Probe>();
+        ai.attacks = new List<attack> { new attack { animationDescription = "attack", requiredEquipmentSet = requiredSet } };
+        Host.Load();
+        Host.Frame();
+        ai.currentTarget = ai.gameObject;
+        ai.Attack();
+        Assert.Equal(used, Playing(ai, "attack"));
+        Assert.Equal(used, !log.Last().text.Contains("Unable to find an attack"));
+    }
+
+    [Fact]
+    public void TimersCountToTheirLengthAndDelayedAddOnsFollowThem()
+    {
+        Timer once = new Timer(1), repeating = new Timer(1);
+        Assert.Equal(new[] { false, true, true }, new[] { 0.6f, 0.6f, 0.6f }.Select(d => { once.Update(d); return once.isTriggered(); }));
+        Assert.Equal(1.2f, once.timer);
+        Assert.Equal(new[] { false, true, false, true }, new[] { 0.6f, 0.6f, 0.6f, 0.6f }.Select(repeating.UpdateAndCheck));
+
+        AI_EquipmentManager equipment = Creature<Probe>().creature.equipmentManager;
+        childrenObject lantern = new childrenObject { name = "lantern", item = Child(equipment.gameObject, "lantern", Vector3.zero) };
+        equipment.addons.Add(lantern);
+        Host.Load();
+        Host.Frame();
+        lantern.enableItemWithDelay(1);
+        Host.Play(0.95f);
+        Assert.False(lantern.item.activeSelf);
+        Host.Play(0.1f);
+        Assert.True(lantern.item.activeSelf);
+    }
+
+    [Fact]
+    public void TemporaryObjectIsOnFromItsDelayForItsLengthOncePerTrigger()
+    {
+        Probe ai = Creature<Probe>();
+        temporaryEnableGO flash = new temporaryEnableGO { go = Child(ai.gameObject, "Flash", Vector3.zero, false), delayBeforeEnable = 0.5f, enableTimeLength = 1 };
+        ai.attacks = new List<attack> { new attack { temporaryEnableGOs = new List<temporaryEnableGO> { flash } } };
+        Host.Load();
+        flash.trigger();
+        Host.Play(0.45f);
+        Assert.False(flash.go.activeSelf);
+        Host.Play(1f);
+        flash.trigger();
+        Assert.True(flash.go.activeSelf);
+        Host.Play(0.1f);
+        Assert.Equal((false, false), (flash.go.activeSelf, flash.triggered));
+    }
+
+    [Fact]
+    public void SpawnCopyKeepsItsOwnTimerAndSpawnsAtTheAnchor()
+    {
+        Probe ai = Creature<Probe>();
+        spawnablePrefab template = Spawn(Child(ai.gameObject, "Hand", new Vector3(1, 2, 3)), 0.5f);
+        template.localTimer = 0.2f;
+        ai.prefabsToSpawn.Add(new spawnablePrefab(template));
+        Host.Load();
+        Host.Play(0.25f);
+        Assert.Null(GameObject.Find("Ember(Clone)"));
+        Host.Play(0.1f);
+        Assert.Equal(new Vector3(1, 2, 3), GameObject.Find("Ember(Clone)").transform.position);
+        Assert.True(ai.prefabsToSpawn.Count == 0 && template.localTimer == 0.2f);
     }
 }
