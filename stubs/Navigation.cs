@@ -13,7 +13,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; internal set; }
-        public bool hit { get; internal set; }
     }
 
     public static class NavMesh
@@ -22,7 +21,7 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 
@@ -46,7 +45,6 @@ namespace UnityEngine.AI
         public float speed { get; set; } = 3.5f;
         public float stoppingDistance { get; set; }
         public bool isStopped { get; set; }
-        public Vector3 velocity { get; private set; }
 
         public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
 
@@ -63,7 +61,6 @@ namespace UnityEngine.AI
 
         internal override void EngineUpdate()
         {
-            velocity = Vector3.zero;
             if (!enabled || isStopped || !hasPath) return;
             Vector3 way = Flat(target - transform.position);
             float distance = way.magnitude;
@@ -72,7 +69,6 @@ namespace UnityEngine.AI
             float step = System.Math.Min(speed * Time.deltaTime, distance);
             transform.position += direction * step;
             transform.rotation = Quaternion.LookRotation(direction);
-            velocity = direction * (step / Time.deltaTime);
         }
     }
 }

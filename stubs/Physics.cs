@@ -157,44 +157,35 @@ namespace UnityEngine
         internal override Quaternion Orientation => Quaternion.identity;
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     public class Rigidbody : Component
     {
-        public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
 
         /// <summary>
-        /// Pushes away from the explosion, with the force falling off linearly to nothing at the
-        /// radius; a body beyond the radius is left alone.
+        /// Pushes a body of mass 1 away from the explosion for one physics step, with the force
+        /// falling off linearly to nothing at the radius; a body beyond the radius is left alone.
         /// </summary>
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f)
         {
             Vector3 centre = explosionPosition - Vector3.up * upwardsModifier;
             Vector3 away = transform.position - centre;
             float distance = away.magnitude;
             if (explosionRadius > 0 && distance > explosionRadius) return;
             float force = explosionRadius > 0 ? explosionForce * (1f - distance / explosionRadius) : explosionForce;
-            Vector3 push = (distance > 1e-5f ? away / distance : Vector3.up) * force;
-            if (mode == ForceMode.Force) push = push * Time.fixedDeltaTime / mass;
-            else if (mode == ForceMode.Impulse) push = push / mass;
-            else if (mode == ForceMode.Acceleration) push = push * Time.fixedDeltaTime;
-            velocity += push;
+            velocity += (distance > 1e-5f ? away / distance : Vector3.up) * force * Time.fixedDeltaTime;
         }
     }
 
     /// <summary>Moves its transform by what it is given; there is nothing to collide with.</summary>
     public class CharacterController : Collider
     {
-        public bool isGrounded { get; private set; } = true;
-
         public void Move(Vector3 motion) => transform.position += motion;
 
         /// <summary>Moves along the ground at the given speed; its y is ignored.</summary>
         public bool SimpleMove(Vector3 speed)
         {
             transform.position += new Vector3(speed.x, 0, speed.z) * Time.deltaTime;
-            return isGrounded;
+            return true;
         }
     }
 

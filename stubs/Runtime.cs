@@ -10,8 +10,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = 1f / 60f;
-        public static float fixedDeltaTime => 0.02f;
-        public static int frameCount { get; internal set; }
+        internal const float fixedDeltaTime = 0.02f;
+        internal static int frameCount;
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -67,9 +67,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     /// <summary>A button is pressed when the host's click of this frame falls inside it.</summary>

@@ -149,9 +149,10 @@ public class CreatureTests : SceneTest
         for (int i = 0; i < 240; i++)
         {
             bool wasOn = slash.activeSelf;
+            Vector3 before = me.position;
             Host.Frame();
             if (ai.AIMind != minds.Last()) minds.Add(ai.AIMind);
-            topSpeed = Mathf.Max(topSpeed, ai.agent.velocity.magnitude);
+            topSpeed = Mathf.Max(topSpeed, Vector3.Distance(before, me.position) / Time.deltaTime);
             if (slash.activeSelf) slashFrames++;
             if (slash.activeSelf && !wasOn) slashes++;
             attackSound |= Sources(ai).Any(s => s.isPlaying && s.clip.name == "attack0");
