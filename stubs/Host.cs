@@ -276,11 +276,7 @@ namespace UnityEngine
                 if (!s.destroyed && !other.destroyed) Send(s, "OnTriggerEnter", other);
         }
 
-        internal static void ScheduleDestroy(Object target, float delay)
-        {
-            if (target is Transform) throw new InvalidOperationException("Destroying the transform component is not allowed.");
-            pendingDestroys.Add((target, Time.time + delay));
-        }
+        internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
 
         internal static void DestroyNow(Object target)
         {

@@ -59,7 +59,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKey(string name) => GetKey((KeyCode)Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true));
+        public static bool GetKey(string name) => GetKey((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !heldLastFrame.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && heldLastFrame.Contains(key);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
