@@ -93,7 +93,7 @@ namespace UnityEngine
                 }
             foreach (MonoBehaviour s in scripts)
                 if (Runs(s) && s.started) Send(s, "Update", null);
-            foreach (Component c in SceneObjects().SelectMany(g => g.components).ToList())
+            foreach (Component c in ActiveObjects().SelectMany(g => g.components).ToList())
                 if (!c.destroyed && c.gameObject.activeInHierarchy) c.EngineUpdate();
             RunRoutines();
             SendTriggers();
@@ -128,17 +128,17 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour s) => !s.destroyed && s.enabled && s.gameObject.activeInHierarchy;
 
-        static IEnumerable<GameObject> SceneObjects() => objects.Where(g => !g.destroyed && !g.transform.root.gameObject.isAsset);
+        static IEnumerable<GameObject> ActiveObjects() => objects.Where(g => !g.transform.root.gameObject.isAsset && g.activeInHierarchy);
 
-        static List<MonoBehaviour> ActiveScripts() => SceneObjects().Where(g => g.activeInHierarchy)
+        static List<MonoBehaviour> ActiveScripts() => ActiveObjects()
             .SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
-        internal static IEnumerable<Collider> ActiveColliders() => SceneObjects().Where(g => g.activeInHierarchy)
+        internal static IEnumerable<Collider> ActiveColliders() => ActiveObjects()
             .SelectMany(g => g.components.OfType<Collider>()).Where(c => !c.destroyed && c.enabled && c.HasShape);
 
-        internal static GameObject FindGameObject(Func<GameObject, bool> match) => SceneObjects().FirstOrDefault(g => g.activeInHierarchy && match(g));
+        internal static GameObject FindGameObject(Func<GameObject, bool> match) => ActiveObjects().FirstOrDefault(match);
 
-        internal static T FindObjectOfType<T>() where T : Object => SceneObjects().Where(g => g.activeInHierarchy)
+        internal static T FindObjectOfType<T>() where T : Object => ActiveObjects()
             .SelectMany(g => g.components).OfType<T>().FirstOrDefault(c => !c.destroyed);
 
         /// <summary>Awake then OnEnable for each script of the active objects that has not woken yet.</summary>
