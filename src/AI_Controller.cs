@@ -776,9 +776,8 @@ public class AI_Controller : MonoBehaviour
                 if (Vector3.Angle(vA.anchorObject.transform.forward, directionToObject) > vA.visionAngle / 2)
                     continue;
 
-                // Raycast and process by distance
-                if (ProcessVisionRaycast(vA, col, directionToObject))
-                    break;  // stop on the first closest blocking hit
+                // Raycast and process by distance; a blocking hit hides only this collider
+                ProcessVisionRaycast(vA, col, directionToObject);
             }
         }
     }

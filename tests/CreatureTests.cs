@@ -378,6 +378,26 @@ public class CreatureTests : SceneTest
         Assert.Equal(new[] { things[0] }, cone.gameObjectsInVisionConeWithTags(new List<string> { "enemy" }));
     }
 
+    [Fact]
+    public void ABlockingObjectInTheConeHidesOnlyWhatStandsBehindIt()
+    {
+        GameObject rock = new GameObject("Rock") { tag = "rock" };
+        rock.transform.position = new Vector3(-3, 1.7f, 5.2f);
+        rock.AddComponent<BoxCollider>();
+        HumanoidAggressive ai = Creature<HumanoidAggressive>();
+        ai.visionTags.Add(new visionTag { tag = "rock", blocksVision = true });
+        damagableGameObject player = Player(new Vector3(0, 1.7f, 9.2f));
+        Host.Load();
+        Assert.Equal(new[] { AIState.walkAround, AIState.seekTargets }, Minds(ai, 1));
+        Assert.Equal(new[] { player.gameObject }, ai.threatsInVision);
+
+        Vector3 eye = ai.visionAnchors[0].anchorObject.transform.position;
+        player.transform.position = eye + (rock.transform.position - eye).normalized * 9;
+        damagableGameObject other = Player(player.transform.position + new Vector3(4, 0, 0));
+        Host.Frame();
+        Assert.Equal(new[] { other.gameObject }, ai.threatsInVision);
+    }
+
     [Theory]
     [InlineData(0f, 100, true)]
     [InlineData(181f, 100, false)]
