@@ -193,6 +193,8 @@ public class Weapon : Item
             }
         }
         damageIntervalTimer.timerLength = damageDelay;
+        // The grace timer stops counting at its length; 2 s is the longest updatePowerup waits.
+        powerupTracking.graceTimer.timerLength = 2;
     }
 
     // Update is called once per frame
@@ -266,6 +268,25 @@ public class Weapon : Item
             }
     }
     
+    // The engine sends these while the weapon's collider overlaps a trigger. Only the zones that
+    // powerup expects make a power-up area.
+    void OnTriggerStay(Collider other)
+    {
+        if (!isChargeZone(other.name)) return;
+        inPowerupArea = true;
+        powerup(other.name, Time.deltaTime);
+    }
+
+    void OnTriggerExit(Collider other)
+    {
+        if (isChargeZone(other.name)) inPowerupArea = false;
+    }
+
+    bool isChargeZone(string zoneName)
+    {
+        return zoneName == "leftZone" || zoneName == "rightZone" || zoneName == "overheadZone";
+    }
+
     public void delayNextAttack()
     {
         damageIntervalTimer.isDelayed = true;

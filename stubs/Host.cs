@@ -250,7 +250,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>OnTriggerEnter to both objects when two colliders, one a trigger, start to overlap.</summary>
+        /// <summary>OnTriggerEnter to both objects when two colliders, one a trigger, start to overlap, OnTriggerStay on each
+        /// later frame of the overlap, and OnTriggerExit when it ends.</summary>
         static void SendTriggers()
         {
             List<Collider> colliders = ActiveColliders().ToList();
@@ -262,18 +263,24 @@ namespace UnityEngine
                     if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.Overlaps(b))
                         now.Add(a.id < b.id ? (a, b) : (b, a));
                 }
-            foreach ((Collider a, Collider b) in now.Where(p => !contacts.Contains(p)).ToList())
+            foreach ((Collider a, Collider b) in contacts.Where(p => !now.Contains(p)).ToList())
             {
-                SendToObject(a.gameObject, b);
-                SendToObject(b.gameObject, a);
+                SendToObject(a.gameObject, b, "OnTriggerExit");
+                SendToObject(b.gameObject, a, "OnTriggerExit");
+            }
+            foreach ((Collider a, Collider b) in now)
+            {
+                string message = contacts.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
+                SendToObject(a.gameObject, b, message);
+                SendToObject(b.gameObject, a, message);
             }
             contacts = now;
         }
 
-        static void SendToObject(GameObject g, Collider other)
+        static void SendToObject(GameObject g, Collider other, string message)
         {
             foreach (MonoBehaviour s in g.components.OfType<MonoBehaviour>().ToList())
-                if (!s.destroyed && !other.destroyed) Send(s, "OnTriggerEnter", other);
+                if (!s.destroyed && !other.destroyed) Send(s, message, other);
         }
 
         internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));

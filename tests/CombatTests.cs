@@ -177,56 +177,73 @@ public class CombatTests : SceneTest
         Assert.Equal(7, creature.curHP);
     }
 
-    static weaponPowerUp Tier(string name, float powerupTime, float multiplier = 1, ParticleSystem particles = null)
+    static weaponPowerUp Tier(string name, float powerupTime, float multiplier = 1, ParticleSystem particles = null, float graceTime = 1)
         => new weaponPowerUp
         {
-            name = name, powerupTime = powerupTime, graceTime = 1, particleSystem = particles,
+            name = name, powerupTime = powerupTime, graceTime = graceTime, particleSystem = particles,
             dmgMod = new damageModifier { multiplier = multiplier, extraDamageByType = new pDamage { pFire = 0.5f }, extraBaseDamageByType = new sDamage { fire = 2 } },
         };
 
     [Fact]
-    public void ChargingTheRightZoneEmpowersTheNextHit()
+    public void ChargeZonesOnThePlayersRigEmpowerTheSwordHeldInThem()
     {
         CreatureBase creature = Creature().creature;
-        Weapon sword = Sword();
-        ParticleSystem embers = new GameObject("Embers").AddComponent<ParticleSystem>();
-        ParticleSystem.EmissionModule emission = embers.emission;
+        Transform player = new GameObject("Player").transform;
+        Weapon sword = Sword(holder: player);
+        ParticleSystem sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+        ParticleSystem.EmissionModule emission = sparks.emission;
         emission.enabled = false;
-        sword.powerups.rightChargeZone = new List<weaponPowerUp> { Tier("Ember", 1, 2, embers), Tier("Blaze", 2) };
-        Host.Load();
-
-        void Charge(string zone, float seconds)
+        sword.powerups.rightChargeZone = new List<weaponPowerUp> { Tier("Spark", 0.5f, 2, sparks, 1.5f), Tier("Storm", 1) };
+        sword.powerups.leftChargeZone = new List<weaponPowerUp> { Tier("Frost", 0.5f, graceTime: 0) };
+        string[] zones = { "leftZone", "rightZone", "overheadZone", "backZone" };
+        for (int i = 0; i < zones.Length; i++)
         {
-            sword.inPowerupArea = true;
-            for (int i = 0; i < System.Math.Round(seconds / Time.deltaTime); i++)
-            {
-                sword.powerup(zone, Time.time);
-                Host.Frame();
-            }
-            sword.inPowerupArea = false;
+            GameObject zone = new GameObject(zones[i]);
+            zone.transform.SetParent(player);
+            zone.transform.localPosition = new Vector3(-1, 1.7f, 3 + 2 * i);
+            zone.AddComponent<BoxCollider>().isTrigger = true;
+        }
+        Host.Load();
+        Vector3 rest = sword.transform.position;
+        void Hold(string zone, float seconds)
+        {
+            sword.transform.position = GameObject.Find(zone).transform.position;
+            Host.Play(seconds);
         }
 
-        Charge("rightZone", 1.2f);
-        Assert.Equal("Ember", sword.skillToUse.name);
-        Assert.True(embers.emission.enabled);
+        Hold("rightZone", 0.3f);
+        Assert.Null(sword.skillToUse);
+        Host.Play(0.3f);
+        Assert.Equal("Spark", sword.skillToUse.name);
+        Assert.True(sparks.emission.enabled);
 
+        sword.transform.position = rest;
+        Host.Play(1);
+        Assert.Equal("Spark", sword.skillToUse.name);
+        Host.Play(1);
+        Assert.Null(sword.skillToUse);
+
+        Hold("rightZone", 0.6f);
+        sword.transform.position = rest;
         Pass(sword, 5);
-        int lost = 20 - creature.curHP;
-        Assert.Contains(lost, new[] { 12, 16, 20 });
-        Assert.False(embers.emission.enabled);
+        Assert.Contains(20 - creature.curHP, new[] { 12, 16, 20 });
+        Assert.False(sparks.emission.enabled);
         Assert.Null(sword.skillToUse);
-
-        Charge("rightZone", 1.9f);
-        Assert.Equal("Blaze", sword.skillToUse.name);
-
-        sword.powerup("nowhere", Time.time);
-        Assert.Equal("Blaze", sword.skillToUse.name);
-        Assert.Equal(3.1f, sword.powerupTracking.rightChargeProgress, 3);
-
-        sword.powerup("leftZone", Time.time);
+        Host.Play(2);
         Assert.Equal(0, sword.powerupTracking.rightChargeProgress);
-        Assert.Equal(Time.deltaTime, sword.powerupTracking.leftChargeProgress);
+
+        Hold("rightZone", 1.6f);
+        Assert.Equal("Storm", sword.skillToUse.name);
+        Hold("leftZone", 0.6f);
+        Assert.Equal(("Frost", 0f), (sword.skillToUse.name, sword.powerupTracking.rightChargeProgress));
+        sword.transform.position = rest;
+        Host.Frame();
+        Host.Frame();
         Assert.Null(sword.skillToUse);
+
+        float charge = sword.powerupTracking.leftChargeProgress;
+        Hold("backZone", 0.5f);
+        Assert.Equal((false, charge), (sword.inPowerupArea, sword.powerupTracking.leftChargeProgress));
     }
 
     [Fact]
