@@ -158,9 +158,8 @@ public class AI_Controller : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns true when t was already known and only its lastSeen was refreshed. Returns false
-    /// when a new entry was added. lastSeenAt is set only on the first sighting, not on later
-    /// updates.
+    /// Returns true when t was already known and only its lastSeen and lastSeenAt were refreshed.
+    /// Returns false when a new entry was added.
     /// </summary>
     public bool threatUpdate(GameObject t)
     {
@@ -171,6 +170,7 @@ public class AI_Controller : MonoBehaviour
             if (threats[i].threatObject == t)
             {
                 threats[i].lastSeen = Time.time;
+                threats[i].lastSeenAt = t.transform.position;
                 return true;
             }
         }
@@ -205,6 +205,7 @@ public class AI_Controller : MonoBehaviour
             if (targets[i].threatObject == t)
             {
                 targets[i].lastSeen = Time.time;
+                targets[i].lastSeenAt = t.transform.position;
                 return true;
             }
         }
@@ -854,9 +855,6 @@ public class AI_Controller : MonoBehaviour
             threatsInVision.Add(col.gameObject);
         if (targetTags.Contains(tagInfo.tag))
             targetsInVision.Add(col.gameObject);
-
-        // Each visible object is added to objectsInVision twice per sighting.
-        objectsInVision.Add(col.gameObject);
     }
 
 
@@ -1087,9 +1085,8 @@ public class AI_Controller : MonoBehaviour
 
     protected bool currentlyAttacking()
     {
-        // This returns true once the duration has passed. The name reads the opposite way from the
-        // check.
-        if (lastAttackDuration <= attackTimer)
+        // True until the last attack's duration has passed.
+        if (lastAttackDuration > attackTimer)
             return true;
         else return false;
     }
@@ -1125,9 +1122,9 @@ public class AI_Controller : MonoBehaviour
 
     protected void makeTempWaypointAndSetDestination(GameObject go, string waypointName)
     {
-        // This waypoint is not marked temporary, so arriving at it will not destroy it.
         GameObject tmpGO = Instantiate(basicWaypoint, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), Quaternion.identity);
         Waypoint tmpWP = tmpGO.GetComponent<Waypoint>();
+        tmpWP.isTemporary = true;    //Now it will be destroyed when we arrive
         tmpWP.gameObject.name = waypointName;
         destinationWaypoint = tmpWP;
         agent.SetDestination(tmpWP.transform.position);

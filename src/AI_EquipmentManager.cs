@@ -88,9 +88,9 @@ public class AI_EquipmentManager : MonoBehaviour
 
     public void enableRandomItem(List<childrenObject> list)
     {
-        // An empty list makes the index lookup throw; this applies when no add-on has the
-        // requested type.
-        list[UnityEngine.Random.Range(0, list.Count)].enableItem();
+        // An empty list, as when no add-on has the requested type, enables nothing.
+        if (list.Count > 0)
+            list[UnityEngine.Random.Range(0, list.Count)].enableItem();
 
     }
     /// <summary>

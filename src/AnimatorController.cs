@@ -143,8 +143,8 @@ public class AnimatorController : MonoBehaviour
         }
         catch (Exception ex)
         {
-            System.Console.Error.WriteLine("+++ Animator Controller: " + ex);
-            System.Console.WriteLine(s + " is not a valid animation clip string!");
+            Debug.LogError("+++ Animator Controller: " + ex);
+            Debug.LogError(s + " is not a valid animation clip string!");
         }
     }
 
@@ -224,9 +224,7 @@ public class AnimatorController : MonoBehaviour
         }
         catch (Exception)
         {
-            // This repeats the search and so may name a different random clip than the one that
-            // failed.
-            Debug.Log("Unable to play " + findAnimationClip(s).name + " unable to locate animation in the animator component!");
+            Debug.Log("Unable to play " + s + " unable to locate animation in the animator component!");
         }
     }
 

@@ -49,7 +49,7 @@ public class BreakableObject : damagableGameObject
 
     public override void TakeDamage(sDamage damageByType, string description)
     {
-        damageByType.TypeToDamage();
+        if (damageByType.damage == 0) damageByType.damage = damageByType.TypeToDamage();
         playHitSound();
         if (damageByType.damage >= 0)
         {

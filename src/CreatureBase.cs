@@ -96,8 +96,9 @@ public class CreatureBase : damagableGameObject
 
     public override void TakeDamage(sDamage damageByType, string description)
     {
-        // This must run before damage is read, because it folds the typed components into damage.
-        damageByType.TypeToDamage(); //elemental damage added at the end
+        // This must run before damage is read: a hit that gives only typed components takes their
+        // sum as its damage.
+        if (damageByType.damage == 0) damageByType.damage = damageByType.TypeToDamage(); //elemental damage added at the end
         if (damageByType.damage != 0 && !isDead())
         {
             takeDamage(damageByType.damage);

@@ -743,9 +743,9 @@ public class Dungeon_Generator : MonoBehaviour
 
 	Quaternion getFullRotation(Vector3 v, float r)
 	{    //Used to get the rotation of the prefabs
-		// Only the Y angle takes the per-piece turn r; X and Z add the fixed Rotation fields and
+		// Only the Y angle takes the per-piece turn r; X and Z add the fixed Rotation's angles and
 		// the prefab's own offset.
-		return Quaternion.Euler(0 + Rotation.x + v.x, r + v.y, 0 + Rotation.z + v.z);
+		return Quaternion.Euler(0 + Rotation.eulerAngles.x + v.x, r + v.y, 0 + Rotation.eulerAngles.z + v.z);
 	}
 
 	Vector3 getPosition(int i)

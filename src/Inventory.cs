@@ -44,7 +44,7 @@ public class Inventory : MonoBehaviour
     }
     /// <summary>
     /// itemToSpawn must be a valid index. A stack loses one unit, and its last unit removes the
-    /// entry, which shifts later indices down by one.
+    /// entry, which shifts later indices down by one; an offset left past the end wraps to 0.
     /// </summary>
     public void spawnItem(int itemToSpawn) {
         if(ItemSpawnManager != null && items != null) {
@@ -52,6 +52,7 @@ public class Inventory : MonoBehaviour
             if (items[itemToSpawn].amountInStack > 1) {
                 items[itemToSpawn].amountInStack--;
             } else items.RemoveAt(itemToSpawn);
+            if (offset >= items.Count) offset = 0;
         }
     }
     public float getCurrentWeight() {

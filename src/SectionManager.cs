@@ -47,9 +47,13 @@ public class SectionManager
     }
     public Transform getRandomSection(ref Vector3 v, string theme)
     {
-        // The roll uses the total over every section, not only the matching ones. A roll above the
-        // matching sum falls through to section 0, even when that section has another theme.
-        float Chance = Random.Range(0, calcTotalChances());
+        // The roll uses the total over the matching sections only. With none matching, section 0 is
+        // used, even when it has another theme.
+        float matchingChances = 0;
+        foreach (DungeonSection section in sections)
+            if (section.theme == theme || section.theme == "")
+                matchingChances += section.chance;
+        float Chance = Random.Range(0, matchingChances);
         float tmp = 0;
         for (int i = 0; i < sections.Count; i++)
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -96,7 +97,8 @@ public class SoundController : MonoBehaviour
         newSource.pitch=audioClip.pitch;
         newSource.clip=audioClip.clip;
         newSource.Play();
-        audioSources.Add(newSource);
+        // A reused source is already listed.
+        if (!audioSources.Contains(newSource)) audioSources.Add(newSource);
     }
     /// <summary>
     /// Returns the first source in the list that is not playing, and adds a new component only when
@@ -114,14 +116,14 @@ public class SoundController : MonoBehaviour
 
         var newSource=gameObject.AddComponent<AudioSource>();
 
-        // Copies the public fields of configuredAudioSource by reflection. Without a template, the
-        // new source keeps AudioSource defaults.
+        // Copies the settings of configuredAudioSource, which AudioSource holds as properties, by
+        // reflection. Without a template, the new source keeps AudioSource defaults.
         if (configuredAudioSource != null)
         {
             // Copy all the Inspector-modifiable values from the configured source
-            var fields = typeof(AudioSource).GetFields();
-            foreach (var field in fields)
-            { field.SetValue(newSource, field.GetValue(configuredAudioSource)); }
+            var properties = typeof(AudioSource).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            foreach (var property in properties)
+            { if (property.CanRead && property.CanWrite) property.SetValue(newSource, property.GetValue(configuredAudioSource)); }
         }
 
         return newSource;

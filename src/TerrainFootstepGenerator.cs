@@ -98,7 +98,7 @@ public class TerrainFootstepGenerator : MonoBehaviour
         // Check if we hit terrain
         if (hit.collider is TerrainCollider)
         {
-            return GetTerrainTextureName(hit.point);
+            return GetTerrainTextureName(hit.point, hit.collider.GetComponent<Terrain>());
         }
 
         // Check if we have a Ground component
@@ -109,9 +109,9 @@ public class TerrainFootstepGenerator : MonoBehaviour
         return "default";
     }
 
-    string GetTerrainTextureName(Vector3 worldPos)
+    string GetTerrainTextureName(Vector3 worldPos, Terrain terrain)
     {
-        Terrain terrain = Terrain.activeTerrain;
+        // The terrain tile that was hit, which need not be the active terrain.
         if (terrain == null)
             return "default";
 

@@ -193,8 +193,9 @@ public class Weapon : Item
             }
         }
         damageIntervalTimer.timerLength = damageDelay;
-        // The grace timer stops counting at its length; 2 s is the longest updatePowerup waits.
-        powerupTracking.graceTimer.timerLength = 2;
+        // The grace timer has no end, so it counts for as long as the weapon stays out of the zones:
+        // a skill's graceTime may be longer than the 2 s charge clear.
+        powerupTracking.graceTimer.timerLength = Mathf.Infinity;
     }
 
     // Update is called once per frame
@@ -256,12 +257,12 @@ public class Weapon : Item
             powerupTracking.graceTimer.Update(Time.deltaTime);
 
             // A held skill is dropped after its own graceTime. Without a skill, all charge is
-            // cleared after 2 s.
+            // cleared after 2 s. The clear zeroes the grace timer, so it waits until no skill is held.
             if (skillToUse != null && powerupTracking.graceTimer.timer >= skillToUse.graceTime)
             {
                 skillToUse = null;
             }
-            else if (powerupTracking.graceTimer.timer >= 2)
+            else if (skillToUse == null && powerupTracking.graceTimer.timer >= 2)
             {
                 powerupTracking.Reset();
             }

@@ -29,11 +29,17 @@ public class areaController : MonoBehaviour
         switch (other.tag)
         {
             case ("player"):
-                // This adds the player on every entry and never removes them, so re-entering
-                // creates duplicates.
-                playerList.Add(other.GetComponent<player>());
+                // A player is listed once while inside, and removed on exit.
+                if (!playerList.Contains(other.GetComponent<player>()))
+                    playerList.Add(other.GetComponent<player>());
                 break;
         }
+    }
+
+    void OnTriggerExit(Collider other)
+    {
+        if (other.CompareTag("player"))
+            playerList.Remove(other.GetComponent<player>());
     }
 
    

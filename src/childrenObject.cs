@@ -29,7 +29,10 @@ public class childrenObject
             enableDelayTimer.Update(Time.deltaTime);
             if (enableDelayTimer.isTriggered())
             {
-                enableItem();
+                // The delay is spent, and the disable length set by delayedTemporaryItem is kept, so
+                // the item hides again and stays hidden.
+                enableDelayTimer.timerLength = 0;
+                temporaryEnableItem(disableTimer.timerLength);
             }
         }
         if(enabled && disableTimer.timerLength != 0)

@@ -114,13 +114,14 @@ public class torch : MonoBehaviour
     {
         float fadeTime = 0.25f;
         float startIntensity = torchLight.intensity;
-        // Fades from the current intensity to zero over 0.25 s, then disables the light.
-        for (float t = 0; t < fadeTime; t += Time.deltaTime)
+        // Fades from the current intensity to zero over 0.25 s, then disables the light. Relighting
+        // the torch ends the fade and leaves the light on.
+        for (float t = 0; t < fadeTime && !isLit; t += Time.deltaTime)
         {
             torchLight.intensity = Mathf.Lerp(startIntensity, 0f, t / fadeTime);
             yield return null;
         }
-        torchLight.enabled = false;
+        torchLight.enabled = isLit;
     }
 
     void UpdateTorchVisuals()
@@ -132,8 +133,11 @@ public class torch : MonoBehaviour
 
         // With fuel 0.25 and falloff 0.5, pow gives 0.5 and SmoothStep gives 0.65, so intensity is
         // 0.975 at base 1.5. Empty fuel still leaves 0.3 of base.
-        torchLight.intensity = baseLightIntensity * brightness;
-        torchLight.range = baseLightRange * brightness;
+        if (torchLight != null)
+        {
+            torchLight.intensity = baseLightIntensity * brightness;
+            torchLight.range = baseLightRange * brightness;
+        }
 
         for (int i = 0; i < fireMains.Count; i++)
         {
@@ -144,7 +148,7 @@ public class torch : MonoBehaviour
         }
 
         // Flicker as fuel low
-        if (fuel < 0.2f && torchLight.enabled)
+        if (fuel < 0.2f && torchLight != null && torchLight.enabled)
             torchLight.intensity += Mathf.Sin(Time.time * 20f) * 0.1f;
     }
 

@@ -123,8 +123,8 @@ public class XRGrabInteractableTwoAttachPoints : UnityEngine.XR.Interaction.Tool
         playerCharacterLinks pcl = args.interactorObject.transform.GetComponent<playerCharacterLinks>();
         if(pcl!=null)
         {
-            // Release is handled only when the releasing character is the recorded owner.
-            // Otherwise base.OnSelectExited is not called.
+            // The owner is cleared only when the releasing character is the recorded owner.
+            // base.OnSelectExited runs for every release.
             if(item.data.owner==args.interactorObject.transform.GetComponent<playerCharacterLinks>().character.characterName)
             {
                 item.data.owner=null;
@@ -133,8 +133,8 @@ public class XRGrabInteractableTwoAttachPoints : UnityEngine.XR.Interaction.Tool
                 Weapon w = item.GetComponent<Weapon>();
                 if(w!=null)
                     w.playerObject=null;
-                base.OnSelectExited(args);
             }
         }
+        base.OnSelectExited(args);
     }
 }

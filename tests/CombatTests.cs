@@ -195,6 +195,7 @@ public class CombatTests : SceneTest
         emission.enabled = false;
         sword.powerups.rightChargeZone = new List<weaponPowerUp> { Tier("Spark", 0.5f, 2, sparks, 1.5f), Tier("Storm", 1) };
         sword.powerups.leftChargeZone = new List<weaponPowerUp> { Tier("Frost", 0.5f, graceTime: 0) };
+        sword.powerups.overheadChargeZone = new List<weaponPowerUp> { Tier("Ember", 0.5f, graceTime: 3) };
         string[] zones = { "leftZone", "rightZone", "overheadZone", "backZone" };
         for (int i = 0; i < zones.Length; i++)
         {
@@ -244,6 +245,14 @@ public class CombatTests : SceneTest
         float charge = sword.powerupTracking.leftChargeProgress;
         Hold("backZone", 0.5f);
         Assert.Equal((false, charge), (sword.inPowerupArea, sword.powerupTracking.leftChargeProgress));
+
+        // A grace time past the 2 s clear still runs out.
+        Hold("overheadZone", 0.6f);
+        sword.transform.position = rest;
+        Host.Play(2.5f);
+        Assert.Equal("Ember", sword.skillToUse.name);
+        Host.Play(1);
+        Assert.Null(sword.skillToUse);
     }
 
     [Fact]
@@ -408,6 +417,8 @@ public class CombatTests : SceneTest
         Host.Play(0.55f);
         Assert.True(hit == null);
 
+        crate.TakeDamage(new sDamage { crushing = 2 }, "body");
+        Assert.Equal(4, crate.curHP);
         crate.TakeDamage(4, "body");
         crate.TakeDamage(4, "body");
         Assert.True(GameObject.Find("TAS(Clone)") != null);

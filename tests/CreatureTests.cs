@@ -11,6 +11,7 @@ public class CreatureTests : SceneTest
         public Waypoint Pick() => findNearbyWaypoint();
         public Waypoint Temporary(string role) => makeTempWaypoint(role);
         public void Attack() => useRandomAttack(0f);
+        public void GoTo(GameObject go, string role) => makeTempWaypointAndSetDestination(go, role);
     }
 
     public CreatureTests()
@@ -146,6 +147,8 @@ public class CreatureTests : SceneTest
         float topSpeed = 0f;
         int slashes = 0, slashFrames = 0;
         bool attackSound = false;
+        GameObject ember = null;
+        Vector3 handAtSpawn = Vector3.zero;
         for (int i = 0; i < 240; i++)
         {
             bool wasOn = slash.activeSelf;
@@ -156,6 +159,7 @@ public class CreatureTests : SceneTest
             if (slash.activeSelf) slashFrames++;
             if (slash.activeSelf && !wasOn) slashes++;
             attackSound |= Sources(ai).Any(s => s.isPlaying && s.clip.name == "attack0");
+            if (ember == null && (ember = GameObject.Find("Ember(Clone)")) != null) handAtSpawn = hand.transform.position;
         }
         Assert.Equal(new[] { AIState.walkAround, AIState.seekTargets, AIState.engageTargets }, minds);
         Assert.Same(player.gameObject, ai.threats.Single().threatObject);
@@ -165,7 +169,7 @@ public class CreatureTests : SceneTest
         Assert.InRange(Vector3.Angle(me.forward, new Vector3(way.x, 0, way.z)), 0f, 1f);
         Assert.InRange(slashes, 2, 3);
         Assert.InRange(slashFrames, slashes * 29, slashes * 31);
-        Assert.Equal(hand.transform.position, GameObject.Find("Ember(Clone)").transform.position);
+        Assert.Equal(handAtSpawn, ember.transform.position);
         Assert.True(Playing(ai, "attack") && attackSound && sparks.isPlaying);
 
         player.transform.position = me.position + me.forward * 60 + Vector3.up;
@@ -274,6 +278,8 @@ public class CreatureTests : SceneTest
         Assert.Equal("takeDamage0", Sources(creature).Single().clip.name);
         creature.TakeDamage(new sDamage { damage = 5 }, "head");
         Assert.Equal(8, creature.curHP);
+        creature.TakeDamage(new sDamage { fire = 2, cold = 1 }, "head");
+        Assert.Equal(5, creature.curHP);
 
         Host.Play(30f);
         Assert.Equal(20, creature.curHP);
@@ -328,6 +334,13 @@ public class CreatureTests : SceneTest
         Assert.Empty(Sources(sound));
         sound.PlayRandomClipByDescription("roar");
         Assert.Equal((LogType.Warning, "Audio chain not found for description: roar"), log.Last());
+
+        // A new source takes the configured source's settings.
+        sound.configuredAudioSource = new GameObject("Template").AddComponent<AudioSource>();
+        sound.configuredAudioSource.loop = true;
+        sound.PlayRandomClipByDescription("attack");
+        Host.Frame();
+        Assert.True(Sources(sound).Single().loop);
     }
 
     [Theory]
@@ -471,6 +484,8 @@ public class CreatureTests : SceneTest
             if (snapped) Assert.Equal(new Vector3(0, 0.5f, 0), at);
             else Assert.All(new[] { at.x, at.z }, c => Assert.InRange(Mathf.Abs(c), 5f, 10f));
         }
+        ai.GoTo(ai.gameObject, role);
+        Assert.True(ai.destinationWaypoint.isTemporary);
         ai.transform.position = new Vector3(500, 0, 0);
         Assert.Null(ai.Temporary(role));
     }
@@ -501,7 +516,8 @@ public class CreatureTests : SceneTest
 
         AI_EquipmentManager equipment = Creature<Probe>().creature.equipmentManager;
         childrenObject lantern = new childrenObject { name = "lantern", item = Child(equipment.gameObject, "lantern", Vector3.zero) };
-        equipment.addons.Add(lantern);
+        childrenObject flare = new childrenObject { name = "flare", item = Child(equipment.gameObject, "flare", Vector3.zero) };
+        equipment.addons.AddRange(new[] { lantern, flare });
         Host.Load();
         Host.Frame();
         lantern.enableItemWithDelay(1);
@@ -509,6 +525,14 @@ public class CreatureTests : SceneTest
         Assert.False(lantern.item.activeSelf);
         Host.Play(0.1f);
         Assert.True(lantern.item.activeSelf);
+
+        flare.delayedTemporaryItem(0.5f, 1);
+        Host.Play(0.45f);
+        Assert.False(flare.item.activeSelf);
+        Host.Play(0.1f);
+        Assert.True(flare.item.activeSelf);
+        Host.Play(1);
+        Assert.False(flare.item.activeSelf);
     }
 
     [Fact]

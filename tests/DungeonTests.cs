@@ -7,6 +7,7 @@ public class DungeonTests : SceneTest
 {
     const int size = 75;
     const float offset = 4.5f;
+    Quaternion tilt;
 
     /// <summary>Builds and plays a generator; returns it and the map it dumped, row by row.</summary>
     (Dungeon_Generator generator, List<string> map) Generate(int seed, params int[] forcedDeadends)
@@ -20,6 +21,7 @@ public class DungeonTests : SceneTest
         generator.FORCED_SEED = seed;
         generator.forcedDeadend = forcedDeadends;
         generator.dumpmap = true;
+        generator.Rotation = tilt;
         generator.mySet = new DungeonSet
         {
             Deadends = Pieces("Deadend"), Hallways = Pieces("Hallway"), Turns = Pieces("Turn"),
@@ -88,5 +90,17 @@ public class DungeonTests : SceneTest
         // One placeholder for each room, hallway and doorway tile it matched; the same seed, the same map.
         Assert.InRange(generator.transform.childCount, map.Sum(r => r.Count(c => c == '7' || c == '4')), map.Sum(r => r.Count(c => c != '#')));
         Assert.Equal(map, Generate(seed, 36 + y * size).map);
+
+        // A tilt of 90 degrees about X lays every piece on its side.
+        tilt = Quaternion.Euler(90, 0, 0);
+        Assert.Equal(0f, (Generate(seed).generator.transform.GetChild(0).rotation * Vector3.up).y, 3);
+    }
+
+    [Fact]
+    public void ThemedLookupPicksOnlyAmongSectionsOfThatTheme()
+    {
+        SectionManager walls = Pieces("RoomWall", "stone", "wood", "moss");
+        Vector3 correction = Vector3.zero;
+        Assert.All(Enumerable.Range(0, 50), i => Assert.Same(walls.sections[1].t, walls.getRandomSection(ref correction, "wood")));
     }
 }

@@ -175,12 +175,13 @@ public class ItemTests : SceneTest
         Assert.Same(ropeData, spawned.GetComponent<Item>().data);
         Assert.Equal(new[] { appleData }, inventory.items);
 
-        // Past the end, back to the first: one of the stack of 2 comes out.
-        inventory.incrementOffset();
+        // Spawning the last entry wraps the offset to the first: one of the stack of 2 comes out.
         inventory.spawnItemAtOffset();
         Assert.Same(appleData, inventory.spawnLocation.GetChild(1).GetComponent<Item>().data);
         Assert.Equal(new[] { appleData }, inventory.items);
         Assert.Equal(1, appleData.amountInStack);
+        // Past the end, back to the first.
+        inventory.incrementOffset();
         inventory.spawnItemAtOffset();
         Assert.Empty(inventory.items);
         Assert.Equal(3, inventory.spawnLocation.childCount);

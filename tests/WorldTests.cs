@@ -87,6 +87,7 @@ public class WorldTests : SceneTest
     public void TorchBurntDownGoesOutAndCannotBeLitAgain()
     {
         torch t = Torch(1);
+        t.torchLight = null;
         Collider fire = Trigger("Fire");
         Host.Load();
         Touch(fire, true);
@@ -99,6 +100,7 @@ public class WorldTests : SceneTest
         Touch(fire, false);
         Touch(fire, true);
         Assert.False(t.fireSystems[0].isPlaying || t.igniteCollider.enabled);
+        Assert.DoesNotContain(log, l => l.type == LogType.Error);
     }
 
     /// <summary>Brightness is SmoothStep(0.3, 1, sqrt(fuel)) of the base; under 20% fuel it flickers by up to 0.1.</summary>
@@ -128,7 +130,7 @@ public class WorldTests : SceneTest
 
     static void Ground(string kind, float x, float z)
     {
-        if (kind == "terrain")
+        if (kind.StartsWith("terrain"))
         {
             TerrainData data = new TerrainData { size = new Vector3(100, 600, 100) };
             data.terrainLayers = new[] { "dirt", "grass" }.Select(n => new TerrainLayer { diffuseTexture = new Texture2D(1, 1) { name = n } }).ToArray();
@@ -141,7 +143,9 @@ public class WorldTests : SceneTest
             weights[1, 2, 0] = 0.3f;
             weights[1, 2, 1] = 0.7f;
             data.SetAlphamaps(0, 0, weights);
-            GameObject terrain = Make("Terrain", Vector3.zero);
+            // Tiles: the weighted one lies east of an empty one, which is the active terrain.
+            if (kind == "terrain tiles") Make("Empty", Vector3.zero).AddComponent<Terrain>().terrainData = new TerrainData();
+            GameObject terrain = Make("Terrain", kind == "terrain tiles" ? new Vector3(100, 0, 0) : Vector3.zero);
             terrain.AddComponent<Terrain>().terrainData = data;
             terrain.AddComponent<TerrainCollider>().terrainData = data;
             return;
@@ -184,6 +188,7 @@ public class WorldTests : SceneTest
     [InlineData("box", 5f, 5f, "default")]
     [InlineData("terrain", 60f, 30f, "grass")]
     [InlineData("terrain", 10f, 10f, "default")]
+    [InlineData("terrain tiles", 160f, 30f, "grass")]
     public void LandingPlaysOneFootstepOfTheGroundUnderIt(string ground, float x, float z, string clip)
     {
         Ground(ground, x, z);
