@@ -985,10 +985,9 @@ public class AI_Controller : MonoBehaviour
     protected void sortThreats()
     {
         //Sort threats here with LINQ
-        List<threat> tmp = threats.OrderBy(t => t.threatAmount).ToList();
         // This replaces the list instance, so any outside references to the old threats list go
         // stale.
-        threats = tmp;
+        threats = threats.OrderBy(t => t.threatAmount).ToList();
     }
 
     protected void useRandomAttack(float curRange)
@@ -1122,7 +1121,7 @@ public class AI_Controller : MonoBehaviour
 
     protected void makeTempWaypointAndSetDestination(GameObject go, string waypointName)
     {
-        GameObject tmpGO = Instantiate(basicWaypoint, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), Quaternion.identity);
+        GameObject tmpGO = Instantiate(basicWaypoint, go.transform.position, Quaternion.identity);
         Waypoint tmpWP = tmpGO.GetComponent<Waypoint>();
         tmpWP.isTemporary = true;    //Now it will be destroyed when we arrive
         tmpWP.gameObject.name = waypointName;

@@ -8,7 +8,7 @@ public class Armor : Item {
 
     public float armorEffectiveness() {
         // Remaining durability as a fraction: 30 of 60 gives 0.5.
-        return (float)data.cur_durability / (float)data.max_durability;
+        return data.cur_durability / data.max_durability;
     }
 
     private sDamage reduceDamage(sDamage incomingDamageByType) {

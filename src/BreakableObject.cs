@@ -95,7 +95,7 @@ public class BreakableObject : damagableGameObject
     {
         if (gibbedObject != null)
         {
-            GameObject spawnedGib = GameObject.Instantiate(gibbedObject, this.transform.position, Quaternion.identity);
+            GameObject.Instantiate(gibbedObject, this.transform.position, Quaternion.identity);
         }
     }
 

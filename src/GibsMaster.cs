@@ -15,7 +15,7 @@ public class GibsMaster : MonoBehaviour
     void Start()
     {
 
-        for (int i = 0b_0; i < gameObject.transform.childCount; i++)
+        for (int i = 0; i < gameObject.transform.childCount; i++)
         {
             GameObject child = gameObject.transform.GetChild(i).gameObject;
             var renderer = child.GetComponent<MeshRenderer>();

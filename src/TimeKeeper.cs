@@ -33,8 +33,6 @@ public class TimeKeeper : MonoBehaviour
 
     float getDayCycle()//this function returns which part of the day is currently being displayed.
     {
-        float value=0f;
-        value=Mathf.Abs(currentTime/secondsInADay);
-        return value;
+        return Mathf.Abs(currentTime/secondsInADay);
     }
 }

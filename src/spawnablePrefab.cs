@@ -30,7 +30,7 @@ public class spawnablePrefab {
 		// Timing comes from Update calls, so with spawnAfter 3 the first spawn comes after 3
 		// seconds of calls.
 		if(localTimer >= spawnAfter){
-			GameObject thing = (GameObject)GameObject.Instantiate(prefab,spawnAnchor.transform.position, spawnAnchor.transform.rotation);
+			GameObject.Instantiate(prefab,spawnAnchor.transform.position, spawnAnchor.transform.rotation);
 		}
 	}
 }
