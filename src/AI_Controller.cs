@@ -504,12 +504,12 @@ public class AI_Controller : MonoBehaviour
         if(waypoints.Count > 0)
         {
             // Same cumulative-weight pick as findNearbyWaypoint. An all-zero total returns null.
-            int totalWeight = Random.Range(0, getTotalWeightOfWaypoints(waypoints));
+            int curChoice = Random.Range(0, getTotalWeightOfWaypoints(waypoints));
             int tmpWeight = 0;
             for (int i = 0; i < waypoints.Count; i++)
             {
                 tmpWeight += waypoints[i].chanceWeight;
-                if (tmpWeight > totalWeight)
+                if (tmpWeight > curChoice)
                     return waypoints[i].gameObject;
             }
         }

@@ -22,8 +22,8 @@ public class Gem : Item
             if(prefix.prefix)name += prefix.name + " ";
         }
        
-        foreach (var suffix in gemBuffList) {
-            if (!suffix.prefix && !suffix.suffix) name += suffix.name + " ";
+        foreach (var buff in gemBuffList) {
+            if (!buff.prefix && !buff.suffix) name += buff.name + " ";
         }
 
         foreach (var suffix in gemBuffList) {

@@ -18,14 +18,14 @@ public class lootSpawn : MonoBehaviour {
                 totalChances += spawnables[i].chanceToSpawnThisNode;
             }
 
-            int flagValue = 0;
+            int tmpWeight = 0;
             // This is a weighted pick. With weights 1 and 3, rand is 0 to 3, and only 0 picks the
             // first node. Zero-weight nodes are never chosen, and a total of 0 spawns nothing.
             int rand = Random.Range(0, totalChances);
 
             for (int i = 0; i < spawnables.Count; i++) {
-                flagValue += spawnables[i].chanceToSpawnThisNode;
-                if (flagValue > rand) {
+                tmpWeight += spawnables[i].chanceToSpawnThisNode;
+                if (tmpWeight > rand) {
                     Instantiate(spawnables[i].objectToSpawn, transform.position, Quaternion.identity);
                     break;
                 }
